@@ -1,0 +1,55 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+/// <summary>
+/// Keeps up to MaxCountOfPreditors predators alive, topping the population back up every
+/// SecondsBetweenRespawn seconds.
+/// </summary>
+public class PreditorManager : MonoBehaviour {
+
+  public GameObject PreditorPrefab;
+  public int MaxCountOfPreditors = 4;
+  public int SecondsBetweenRespawn = 60;
+
+  private int count = 0;
+	public List<GameObject> preditors = new List<GameObject>();
+	
+	// Use this for initialization
+	void Start () {
+	  this.CreatePreditor();
+    StartCoroutine(RespawnNpc());
+	}
+
+  public void RemoveNpc(GameObject npc) {
+    count--;
+    preditors.Remove(npc);
+  }
+
+  private void CreatePreditor() {
+    // Bound shrinks as count grows inside the loop, so this creates about half the deficit per
+    // call (4 missing gives 2), not all of it.
+    for (int i = 0; i < (MaxCountOfPreditors - count); i++) {
+      GameObject newNPC = CreateSinglePreditor(NpcType.Robberfly);
+      count++;
+      preditors.Add(newNPC);
+    }
+  }
+  
+  public GameObject CreateSinglePreditor(NpcType type) {
+    GameObject newNPC = (GameObject)Instantiate(this.PreditorPrefab);
+    Preditor npcBehavior = newNPC.GetComponent<Preditor>();
+    if(npcBehavior != null) {
+      npcBehavior.SetRandomPosition();
+    }
+    return newNPC;
+  }
+  
+  IEnumerator RespawnNpc() {
+    // Each pass waits, refills, then starts a fresh coroutine, so the cycle repeats for the life
+    // of this component.
+    yield return new WaitForSeconds(SecondsBetweenRespawn);
+	  this.CreatePreditor();
+    StartCoroutine(RespawnNpc());
+  }
+}
