@@ -21,7 +21,8 @@ public enum NpcType {
   Blackwasp,
   WildBee,
   Grosshoper,
-  Leperina
+  Leperina,
+  Watercart
 }
 
 /// <summary>
@@ -44,6 +45,7 @@ public class NpcManager : MonoBehaviour {
   public GameObject WildbeePrefab;
   public GameObject GrosshoperPrefab;
   public GameObject LeperinaPrefab;
+  public GameObject WatercartPrefab;
 
   public int MaxCountDragonFly = 10;
   public int MaxCountButterFly = 5;
@@ -59,6 +61,7 @@ public class NpcManager : MonoBehaviour {
   public int MaxCountWildbee = 10;
   public int MaxCountGrosshoper = 10;
   public int MaxCountLeperina = 10;
+  public int MaxCountWatercart = 10;
   public int SecondsBetweenRespawn1 = 70;
   public int SecondsBetweenRespawn2 = 180;
   public int SecondsBetweenRespawn3 = 300;
@@ -101,6 +104,7 @@ public class NpcManager : MonoBehaviour {
     mapMaxCounts[NpcType.WildBee] = this.MaxCountWildbee;
     mapMaxCounts[NpcType.Grosshoper] = this.MaxCountGrosshoper;
     mapMaxCounts[NpcType.Leperina] = this.MaxCountLeperina;
+    mapMaxCounts[NpcType.Watercart] = this.MaxCountWatercart;
 
     mapPrefabs[NpcType.Apterus] = this.ApterusPrefab;
     mapPrefabs[NpcType.Butterfly] = this.ButterFlyPrefab;
@@ -116,6 +120,7 @@ public class NpcManager : MonoBehaviour {
     mapPrefabs[NpcType.Blackwasp] = this.BlackwaspPrefab;
     mapPrefabs[NpcType.WildBee] = this.WildbeePrefab;
     mapPrefabs[NpcType.Leperina] = this.LeperinaPrefab;
+    mapPrefabs[NpcType.Watercart] = this.WatercartPrefab;
     
     isInitialized = true;
   }
@@ -250,7 +255,7 @@ public class NpcManager : MonoBehaviour {
 
   IEnumerator RespawnNpc3() {
     yield return new WaitForSeconds(SecondsBetweenRespawn3);
-    this.CreateNpc(new NpcType[]{NpcType.Mantis, NpcType.Catterpillar, NpcType.Catterpillar2, NpcType.Grosshoper, NpcType.Leperina});
+    this.CreateNpc(new NpcType[]{NpcType.Mantis, NpcType.Catterpillar, NpcType.Catterpillar2, NpcType.Grosshoper, NpcType.Leperina, NpcType.Watercart});
     StartCoroutine(RespawnNpc3());
   }
 }

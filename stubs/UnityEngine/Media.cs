@@ -1,0 +1,116 @@
+// Stand-in for the Unity engine, which is not rebuilt here: camera, animation, audio and textures,
+// with no rendering and no sound. They keep their state for the scripts to read.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+	public sealed class Camera : Behaviour {
+		public static Camera main {
+			get {
+				GameObject go = GameObject.FindWithTag("MainCamera");
+				return go == null ? null : go.GetComponent<Camera>();
+			}
+		}
+	}
+
+	public enum WrapMode {
+		Default = 0,
+		Once = 1,
+		Loop = 2
+	}
+
+	public enum QueueMode {
+		CompleteOthers = 0,
+		PlayNow = 2
+	}
+
+	public sealed class AnimationState {
+		public string name;
+		public WrapMode wrapMode;
+		public int layer;
+	}
+
+	public sealed class Animation : Behaviour, IEnumerable {
+		readonly List<AnimationState> clips = new List<AnimationState>();
+		string playing;
+		public WrapMode wrapMode;
+
+		// For the host, which gives the object its clips.
+		public void AddClip(string name) {
+			clips.Add(new AnimationState { name = name });
+		}
+
+		// Null for a clip the object lacks.
+		public AnimationState this[string name] {
+			get { return clips.Find(c => c.name == name); }
+		}
+
+		public IEnumerator GetEnumerator() {
+			return clips.GetEnumerator();
+		}
+
+		public bool IsPlaying(string name) {
+			return playing == name;
+		}
+
+		public void Stop() {
+			playing = null;
+		}
+
+		public void CrossFade(string animation) {
+			Play(animation);
+		}
+
+		public void CrossFadeQueued(string animation) {
+			Play(animation);
+		}
+
+		public void PlayQueued(string animation, QueueMode queue) {
+			Play(animation);
+		}
+
+		void Play(string animation) {
+			if(this[animation] != null) {
+				playing = animation;
+			}
+		}
+
+		internal override void CopyFrom(Component original) {
+			base.CopyFrom(original);
+			foreach(AnimationState clip in ((Animation)original).clips) {
+				clips.Add(new AnimationState { name = clip.name, wrapMode = clip.wrapMode, layer = clip.layer });
+			}
+		}
+	}
+
+	public sealed class AudioClip : Object {
+	}
+
+	public sealed class AudioSource : Behaviour {
+		public AudioClip clip;
+
+		public void Play() {
+		}
+
+		public void PlayOneShot(AudioClip clip) {
+		}
+	}
+
+	public sealed class Texture2D : Object {
+		internal readonly int width;
+		internal readonly int height;
+		internal Color[] pixels;
+
+		public Texture2D(int width, int height) {
+			this.width = width;
+			this.height = height;
+		}
+
+		public void SetPixels(Color[] colors) {
+			pixels = colors;
+		}
+
+		public void Apply() {
+		}
+	}
+}
