@@ -23,7 +23,7 @@ public class ConstrainMotionCS : MonoBehaviour
 		if (!zMotion)
 		vel.z = 0;
 
-		// Now convert the velocities back into global space and assign them
-		rigidbody.AddRelativeForce(-vel, ForceMode.VelocityChange);
+		// Now add the change that leaves only the kept local velocities
+		rigidbody.AddRelativeForce(vel - transform.InverseTransformDirection(rigidbody.velocity), ForceMode.VelocityChange);
 	}
 }

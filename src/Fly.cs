@@ -79,9 +79,8 @@ public class Fly : MonoBehaviour {
 	}
 	
   public void SetRandomPosition() {
-    // Lower y bound is negative hightLevelMin, so with defaults spawn height ranges from -20 to
-    // 60, not from 20.
-    Vector3 newPosition = new Vector3(Random.Range(-LevelSize, LevelSize), Random.Range(-hightLevelMin, hightLevelMax), Random.Range(-LevelSize, LevelSize));
+    // Spawns inside the height band it flies in, from hightLevelMin to hightLevelMax.
+    Vector3 newPosition = new Vector3(Random.Range(-LevelSize, LevelSize), Random.Range(hightLevelMin, hightLevelMax), Random.Range(-LevelSize, LevelSize));
     transform.position = newPosition;
   }
 

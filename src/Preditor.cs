@@ -166,9 +166,8 @@ public class Preditor : MonoBehaviour {
 		animation.CrossFadeQueued(animationName);
 		captured = false;
 		if(capturedGO!=null)	{
-			// Only trofi prey is unregistered from the manager here; enemy prey is destroyed but
-			// not removed.
-			if(capturedGO.tag.Contains(foodTag)) {
+			if(capturedGO.tag.Contains(foodTag)
+				|| capturedGO.tag.Contains(enemyTag)) {
 				npcManager.RemoveNpc(capturedGO);
 			}
 			if(capturedGO.tag != playerTag) {

@@ -27,9 +27,8 @@ public class PreditorManager : MonoBehaviour {
   }
 
   private void CreatePreditor() {
-    // Bound shrinks as count grows inside the loop, so this creates about half the deficit per
-    // call (4 missing gives 2), not all of it.
-    for (int i = 0; i < (MaxCountOfPreditors - count); i++) {
+    // The gap is taken once, so a call fills all of it (4 missing gives 4).
+    for (int i = 0, missing = MaxCountOfPreditors - count; i < missing; i++) {
       GameObject newNPC = CreateSinglePreditor(NpcType.Robberfly);
       count++;
       preditors.Add(newNPC);

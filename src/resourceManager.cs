@@ -33,9 +33,8 @@ public class ResourceManager : MonoBehaviour
 		// items.
 		int min = Mathf.Min(props.Length, NumberLocations - count);
 		for (int i = 0; i < min; i++) {
-			// Integer Random.Range excludes the upper bound, so the last transform is never
-			// chosen; one transform gives index 0 only.
-			int idx = Random.Range(0, props.Length - 1);
+			// Integer Random.Range excludes the upper bound, so every transform can be chosen.
+			int idx = Random.Range(0, props.Length);
 			GameObject res = Instantiate(prefab) as GameObject;
 			res.transform.position = (props[idx] as Transform).position;
 			Debug.Log("Generated new " + res.name + " at position #" + idx);

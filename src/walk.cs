@@ -87,6 +87,7 @@ public class Walk : BasePreditor {
       // Random yaw turn from 0 to 179 degrees.
       transform.Rotate(0f, Random.Range(0, 180), 0f);
       this.switchingDirection = true;
+      StartCoroutine(ResetSwitchStatus());
     }
   }
   
