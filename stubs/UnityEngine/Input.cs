@@ -46,15 +46,10 @@ namespace UnityEngine {
 	}
 
 	public enum TouchPhase {
-		Began,
-		Moved,
-		Stationary,
-		Ended,
-		Canceled
+		Began
 	}
 
 	public enum KeyCode {
-		None = 0,
 		P = 112
 	}
 

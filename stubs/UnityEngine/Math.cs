@@ -8,7 +8,7 @@ namespace UnityEngine {
 		public float x;
 		public float y;
 
-		public Vector2(float x, float y) {
+		internal Vector2(float x, float y) {
 			this.x = x;
 			this.y = y;
 		}
@@ -111,12 +111,12 @@ namespace UnityEngine {
 	}
 
 	public struct Quaternion {
-		public float x;
-		public float y;
-		public float z;
-		public float w;
+		internal float x;
+		internal float y;
+		internal float z;
+		internal float w;
 
-		public Quaternion(float x, float y, float z, float w) {
+		internal Quaternion(float x, float y, float z, float w) {
 			this.x = x;
 			this.y = y;
 			this.z = z;
@@ -378,12 +378,12 @@ namespace UnityEngine {
 	}
 
 	public struct Color {
-		public float r;
-		public float g;
-		public float b;
-		public float a;
+		internal float r;
+		internal float g;
+		internal float b;
+		internal float a;
 
-		public Color(float r, float g, float b, float a) {
+		internal Color(float r, float g, float b, float a) {
 			this.r = r;
 			this.g = g;
 			this.b = b;

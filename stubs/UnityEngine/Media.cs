@@ -14,13 +14,11 @@ namespace UnityEngine {
 	}
 
 	public enum WrapMode {
-		Default = 0,
 		Once = 1,
 		Loop = 2
 	}
 
 	public enum QueueMode {
-		CompleteOthers = 0,
 		PlayNow = 2
 	}
 

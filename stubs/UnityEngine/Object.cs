@@ -196,10 +196,6 @@ namespace UnityEngine {
 			return gameObject.GetComponentsInChildren<T>();
 		}
 
-		public Component[] GetComponentsInChildren(Type type) {
-			return gameObject.GetComponentsInChildren(type);
-		}
-
 		public Animation animation {
 			get { return GetComponent<Animation>(); }
 		}
