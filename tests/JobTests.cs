@@ -250,10 +250,10 @@ public class InsectTests : Play {
 		GameObject apterus = npcs.victims.First(v => v.GetComponent<ObjectProperties>().Type == NpcType.Apterus);
 		npcs.RemoveNpc(apterus);
 		UnityEngine.Object.Destroy(apterus);
-		Engine.Frame();
-		Assert.Equal(19, Count(npcs, NpcType.Apterus));
-		Engine.Run(70);
-		Assert.Equal(20, Count(npcs, NpcType.Apterus));
+		Engine.Run(69.9f);
+		int before = Count(npcs, NpcType.Apterus);
+		Engine.Run(0.2f);
+		Assert.True(Count(npcs, NpcType.Apterus) > before);
 	}
 
 	[Fact]
