@@ -21,6 +21,7 @@ public abstract class Play {
 		Scene.Setup(mouse);
 		PlayerPrefs.DeleteAll();
 		PlayerPrefs.Save();
+		Engine.Tilt(Vector3.zero);
 		Engine.Start(1);
 	}
 
