@@ -22,11 +22,11 @@ namespace UnityEngine {
 		}
 
 		public static Object Instantiate(Object original) {
-			return Engine.Clone((GameObject)original, null);
+			return Engine.Clone((GameObject)original, null, null);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-			return Engine.Clone((GameObject)original, new Pose(position, rotation));
+			return Engine.Clone((GameObject)original, position, rotation);
 		}
 
 		// Takes effect at the end of the frame.
@@ -63,16 +63,6 @@ namespace UnityEngine {
 
 		public override int GetHashCode() {
 			return id;
-		}
-	}
-
-	internal struct Pose {
-		public Vector3 position;
-		public Quaternion rotation;
-
-		public Pose(Vector3 position, Quaternion rotation) {
-			this.position = position;
-			this.rotation = rotation;
 		}
 	}
 
