@@ -79,8 +79,6 @@ public class Pause : MonoBehaviour
 
         if (Debug.isDebugBuild)
             Debug.Log("level " + level + " was loaded");
-        // The level was loaded, but did the game restart it ?
-        Start();
     }
 
 	 void ShowSettings()
@@ -583,7 +581,7 @@ public class Pause : MonoBehaviour
 			}
 
             int savedLevel = PlayerPrefs.GetInt("level");
-            // After LoadLevel, OnLevelWasLoaded calls Start again. LoadPrefs then finds the levels
+            // After LoadLevel, the new level's Start runs LoadPrefs again. It then finds the levels
             // equal and clears the keys.
             if (Application.loadedLevel != savedLevel)
             {

@@ -232,6 +232,25 @@ public class PauseTests : Play {
 		Assert.InRange((Hornet.transform.position - new Vector3(5, 31, 7)).magnitude, 0, 0.01f);
 		Assert.Equal(new[] { 12, 4, 2, 70 }, new[] { score.cells, score.food, score.kids, On<Health>("Hornet").curHealth });
 	}
+
+	[Fact]
+	public void InLevel2PPausesOnceAndASaveComesBackWhereItWasMade() {
+		Engine.Frame();
+		Put(Hornet, new Vector3(0, 30, -30));
+		Engine.Key(KeyCode.P);
+		Engine.Frame();
+		Assert.Equal(0, Time.timeScale);
+		Hornet.transform.position = new Vector3(5, 31, 40);
+		On<Score>("Hornet").food = 4;
+		Press("Pause", "textGUIStyleSave");
+		Engine.Run(1);
+		Engine.Start(1);
+		Engine.Frame();
+		Engine.Frame();
+		Assert.Equal(2, Application.loadedLevel);
+		Assert.InRange((Hornet.transform.position - new Vector3(5, 31, 40)).magnitude, 0, 0.01f);
+		Assert.Equal(4, On<Score>("Hornet").food);
+	}
 }
 
 public class InsectTests : Play {
