@@ -139,6 +139,8 @@ public class NpcManager : MonoBehaviour {
   /// Objects without ObjectProperties are ignored and stay in victims and in their type's count.
   /// </summary>
   public void RemoveNpc(GameObject npc) {
+    // PreditorManager sits on this object too, and hears of its own predators' removal here.
+    GetComponent<PreditorManager>().RemoveNpc(npc);
     ObjectProperties properties = npc.GetComponent<ObjectProperties>();
     if (properties != null) {
       NpcType type = properties.Type;
@@ -149,10 +151,11 @@ public class NpcManager : MonoBehaviour {
     
   private void RemoveNpc(GameObject npc, NpcType type) {
     if (this.mapVictims.ContainsKey(type)) {
-      this.mapVictims[type].Remove(npc);
-      // Count drops even when npc was not in the list, so removing the same object twice lowers
-      // the count twice.
-      this.mapCounts[type]--;
+      // Count drops only when npc was in the list, so a predator of PreditorManager's or a second
+      // removal of the same object leaves it.
+      if (this.mapVictims[type].Remove(npc)) {
+        this.mapCounts[type]--;
+      }
     }
   }
 

@@ -22,8 +22,10 @@ public class PreditorManager : MonoBehaviour {
 	}
 
   public void RemoveNpc(GameObject npc) {
-    count--;
-    preditors.Remove(npc);
+    // Only a predator this manager made lowers its count.
+    if (preditors.Remove(npc)) {
+      count--;
+    }
   }
 
   private void CreatePreditor() {

@@ -269,17 +269,34 @@ public class InsectTests : Play {
 		GameObject apterus = npcs.victims.First(v => v.GetComponent<ObjectProperties>().Type == NpcType.Apterus);
 		npcs.RemoveNpc(apterus);
 		UnityEngine.Object.Destroy(apterus);
-		Engine.Run(69.9f);
+		WaspCatchesAManagedRobberfly();
+		Engine.Run(69.8f);
 		int before = Count(npcs, NpcType.Apterus);
 		Engine.Run(0.2f);
 		Assert.True(Count(npcs, NpcType.Apterus) > before);
+		Assert.InRange(Count(npcs, NpcType.Robberfly), 0, 15);
 	}
 
 	[Fact]
-	public void FourPredatorsAtStart() {
+	public void FourPredatorsAtStartAndAnEatenOneComesBackAtTheTopUp() {
 		Engine.Frame();
+		Func<int> alive = () => Engine.objects.Count(go => go.name == "Robberfly(Clone)");
 		Assert.Equal(4, On<PreditorManager>("GameManager").preditors.Count);
-		Assert.Equal(4, Engine.objects.Count(go => go.name == "Robberfly(Clone)"));
+		Assert.Equal(4, alive());
+		WaspCatchesAManagedRobberfly();
+		Engine.Run(5.2f);
+		Assert.Equal(3, alive());
+		Engine.Run(55);
+		Assert.Equal(4, alive());
+	}
+
+	// A black wasp of NpcManager's catches one of PreditorManager's robberflies, to eat it in 5 s.
+	static void WaspCatchesAManagedRobberfly() {
+		GameObject wasp = Engine.objects.First(go => go.name.StartsWith("Blackwasp(Clone) (") && go.transform.parent == null);
+		GameObject robberfly = On<PreditorManager>("GameManager").preditors[0];
+		robberfly.transform.rotation = wasp.transform.rotation;
+		Put(robberfly, wasp.transform.position + wasp.transform.forward * 1.5f);
+		Assert.Equal(wasp.transform, robberfly.transform.parent);
 	}
 
 	[Fact]
