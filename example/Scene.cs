@@ -105,7 +105,8 @@ public static class Scene {
 		GameObject spawn = Thing("SpawnLocation", "Untagged", 0, 30, 5);
 
 		GameObject hornet = Solid("Hornet", "Player", 0, 30, 0, false);
-		hornet.AddComponent<Rigidbody>().useGravity = false;
+		Rigidbody body = hornet.AddComponent<Rigidbody>();
+		body.useGravity = false;
 		Animation animation = hornet.AddComponent<Animation>();
 		foreach(string clip in new string[] { "fly", "attack_01", "attack_02", "rip" }) {
 			animation.AddClip(clip);
@@ -119,11 +120,18 @@ public static class Scene {
 		gates.SliverPrefab = sliver;
 		gates.Sliver2Prefab = sliver2;
 		gates.BeeLarvaePrefab = larvae;
-		hornet.AddComponent<ConstrainMotionCS>().xMotion = false;
+		// Only the velocity along the nose is kept.
+		ConstrainMotionCS constrain = hornet.AddComponent<ConstrainMotionCS>();
+		constrain.xMotion = false;
+		constrain.yMotion = false;
+		// The drag settles the thrust into a speed: thrust 2..100 gives 0.1..4.7 units a second with
+		// the mouse, 0..1 gives 0..2.5 by touch.
 		if(mouse) {
+			body.drag = 15;
 			hornet.AddComponent<PlayerSpeedControl>().guiSpeedElement = marker.transform;
 			hornet.AddComponent<MouseLook>();
 		} else {
+			body.drag = 0.4f;
 			hornet.AddComponent<PlayerControlCS>().guiSpeedElement = marker.transform;
 			hornet.AddComponent<KickCS>();
 			hornet.AddComponent<StingCS>();
@@ -135,7 +143,8 @@ public static class Scene {
 		view.AddComponent<AudioSource>();
 		view.AddComponent<SmoothFollowCS>().target = hornet.transform;
 
-		Solid("Ground", "ground", 0, -0.5f, 0, false).transform.localScale = new Vector3(2000, 1, 2000);
+		// The meadow reaches well past the level's edge at 1000.
+		Solid("Ground", "ground", 0, -0.5f, 0, false).transform.localScale = new Vector3(4000, 1, 4000);
 		var bee = (GameObject)Object.Instantiate(larvae, new Vector3(0, 30, 12), Quaternion.identity);
 		bee.name = "Bee_larvae";
 		GameObject spots = Thing("JuiceLocations", "Untagged", 0, 30, 20);

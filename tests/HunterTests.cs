@@ -15,7 +15,7 @@ public class HunterTests : Play {
 			&& !text.Contains(v.name + " found target") && !text.Contains(v.name + " Attack"));
 	}
 
-	// Places a walker, and victims beside it, at a corner of the ground that nothing else visits;
+	// Places a walker, and victims beside it, near a corner of the level that nothing else visits;
 	// a flyer above the height of the walkers' attack triggers.
 	static void Arrange(GameObject hunter, params (GameObject victim, float distance)[] victims) {
 		hunter.transform.position = new Vector3(950, 0.5f, 950);

@@ -47,18 +47,24 @@ public class TouchSchemeTests : Play {
 	}
 
 	[Fact]
-	public void TurnLeavesNoSidewaysVelocity() {
+	public void FullThrustSettlesIntoASpeedAndATurnKeepsTheHeight() {
 		Engine.Touch(630);
 		Engine.Frame();
 		Press("PlayerControlCS", "textGUIStyle");
-		Engine.Run(3);
+		Calm();
+		Engine.Run(12);
+		Rigidbody body = Hornet.GetComponent<Rigidbody>();
+		Assert.InRange(body.velocity.z, 2.4f, 2.5f);
 		Engine.Tilt(new Vector3(0.2f, 0, 0));
-		Engine.Run(0.3f);
+		Engine.Run(0.9f);
 		Engine.Tilt(Vector3.zero);
-		Engine.Run(0.2f);
-		Vector3 local = Hornet.transform.InverseTransformDirection(Hornet.GetComponent<Rigidbody>().velocity);
+		Engine.Run(5);
+		Vector3 local = Hornet.transform.InverseTransformDirection(body.velocity);
 		Assert.InRange(local.x, -0.01f, 0.01f);
+		Assert.InRange(local.y, -0.01f, 0.01f);
 		Assert.True(local.z > 2);
+		Assert.InRange(Hornet.transform.eulerAngles.y, 85, 95);
+		Assert.InRange(Hornet.transform.position.y, 29, 31);
 	}
 }
 
@@ -68,13 +74,14 @@ public class MouseSchemeTests : Play {
 
 	[Fact]
 	public void WheelRaisesThrustAndLeftClickAttacks() {
-		Engine.Run(0.1f);
+		Engine.Run(0.5f);
 		Assert.Equal(0.02f, GameObject.Find("SpeedMarker").transform.position.y, 3);
+		Assert.InRange(Hornet.GetComponent<Rigidbody>().velocity.z, 0.08f, 0.1f);
 		Engine.Scroll(0.3f);
 		Engine.Frame();
 		Assert.Equal(0.05f, GameObject.Find("SpeedMarker").transform.position.y, 3);
 		Engine.Run(1);
-		Assert.InRange(Hornet.GetComponent<Rigidbody>().velocity.z, 4.5f, 6);
+		Assert.InRange(Hornet.GetComponent<Rigidbody>().velocity.z, 0.22f, 0.24f);
 		Assert.False(AttackTrigger.enabled);
 		Engine.MouseButton(0);
 		Engine.Frame();

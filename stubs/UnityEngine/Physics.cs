@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine, which is not rebuilt here: physics in its plainest working form.
 // Colliders are axis-aligned boxes (the unit cube scaled by the object's scale, rotation ignored);
-// bodies integrate with mass 1 and pass through each other.
+// bodies integrate with mass 1 and linear drag, and pass through each other.
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -37,6 +37,7 @@ namespace UnityEngine {
 
 	public sealed class Rigidbody : Component {
 		public Vector3 velocity;
+		public float drag;
 		public bool useGravity = true;
 		public bool isKinematic;
 		public bool freezeRotation;
@@ -174,6 +175,7 @@ namespace UnityEngine {
 					if(body.useGravity) {
 						body.velocity += new Vector3(0, -9.81f, 0) * Time.fixedDeltaTime;
 					}
+					body.velocity *= System.Math.Max(0, 1 - body.drag * Time.fixedDeltaTime);
 					go.transform.position += body.velocity * Time.fixedDeltaTime;
 				}
 			}
