@@ -15,13 +15,13 @@ public class HunterTests : Play {
 			&& !text.Contains(v.name + " found target") && !text.Contains(v.name + " Attack"));
 	}
 
-	// Places a walker, and victims beside it, near a corner of the level that nothing else visits;
-	// a flyer above the height of the walkers' attack triggers.
+	// Places a walker, and victims beside it, on the meadow past the level's edge, where nothing
+	// else comes within a test's time; a flyer above the height of the walkers' attack triggers.
 	static void Arrange(GameObject hunter, params (GameObject victim, float distance)[] victims) {
-		hunter.transform.position = new Vector3(950, 0.5f, 950);
+		hunter.transform.position = new Vector3(1500, 0.5f, 1500);
 		foreach(var v in victims) {
 			float height = v.victim.GetComponent<Fly>() != null ? 4 : 0.5f;
-			v.victim.transform.position = new Vector3(950 + v.distance, height, 950);
+			v.victim.transform.position = new Vector3(1500 + v.distance, height, 1500);
 		}
 	}
 
