@@ -377,25 +377,14 @@ namespace UnityEngine {
 		}
 	}
 
+	// Colours only fill textures, which draw nothing here, so they carry no value.
 	public struct Color {
-		internal float r;
-		internal float g;
-		internal float b;
-		internal float a;
-
-		internal Color(float r, float g, float b, float a) {
-			this.r = r;
-			this.g = g;
-			this.b = b;
-			this.a = a;
-		}
-
 		public static Color clear {
-			get { return new Color(0, 0, 0, 0); }
+			get { return new Color(); }
 		}
 
 		public static Color yellow {
-			get { return new Color(1, 0.92f, 0.016f, 1); }
+			get { return new Color(); }
 		}
 	}
 

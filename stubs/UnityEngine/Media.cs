@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine, which is not rebuilt here: camera, animation, audio and textures,
-// with no rendering and no sound. They keep their state for the scripts to read.
+// with no rendering and no sound. Cameras and animations keep the state the scripts read.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -95,17 +95,10 @@ namespace UnityEngine {
 	}
 
 	public sealed class Texture2D : Object {
-		internal readonly int width;
-		internal readonly int height;
-		internal Color[] pixels;
-
 		public Texture2D(int width, int height) {
-			this.width = width;
-			this.height = height;
 		}
 
 		public void SetPixels(Color[] colors) {
-			pixels = colors;
 		}
 
 		public void Apply() {
