@@ -108,8 +108,10 @@ public static class Scene {
 		Rigidbody body = hornet.AddComponent<Rigidbody>();
 		body.useGravity = false;
 		Animation animation = hornet.AddComponent<Animation>();
-		foreach(string clip in new string[] { "fly", "attack_01", "attack_02", "rip" }) {
-			animation.AddClip(clip);
+		animation.AddClip("fly");
+		// The attacks and the rip play once, for a second.
+		foreach(string clip in new string[] { "attack_01", "attack_02", "rip" }) {
+			animation.AddClip(clip, 1);
 		}
 		hornet.AddComponent<AudioSource>();
 		hornet.AddComponent<Score>().sliverPrefab = sliver;

@@ -59,9 +59,8 @@ public class PlayerSpeedControl : MonoBehaviour
 				Debug.Log("Start attack_01");
 				animation.PlayQueued("attack_01", QueueMode.PlayNow);
 			}
-			else {
-				// Runs every frame without a click, so the later attack_02 check also falls back
-				// to fly.
+			else if(!animation.IsPlaying("attack_01") && !animation.IsPlaying("attack_02")) {
+				// Without a click, fly comes back once no attack clip plays.
 				animation.CrossFade("fly");
 			}
 
@@ -70,7 +69,7 @@ public class PlayerSpeedControl : MonoBehaviour
 				Debug.Log("Start attack_02");
 				animation.PlayQueued("attack_02", QueueMode.PlayNow);
 			}
-			else {
+			else if(!animation.IsPlaying("attack_01") && !animation.IsPlaying("attack_02")) {
 				animation.CrossFade("fly");
 			}
 		}

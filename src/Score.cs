@@ -83,7 +83,7 @@ public class Score : MonoBehaviour {
 				captured = false;
 				capturedGO = null;
 				animation.PlayQueued("rip",QueueMode.PlayNow);
-			} else {
+			} else if(!animation.IsPlaying("attack_01") && !animation.IsPlaying("attack_02")) {
 				animation.CrossFade("fly");
 			}	
 		}

@@ -20,7 +20,7 @@ public class StingCS : MonoBehaviour {
 				Debug.Log("Start attack_02");
 			}
 			animation.PlayQueued("attack_02",QueueMode.PlayNow);			
-		} else {
+		} else if(!animation.IsPlaying("attack_01") && !animation.IsPlaying("attack_02")) {
 			animation.CrossFade("fly");
 		}
 	}

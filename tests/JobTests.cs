@@ -26,15 +26,17 @@ public class TouchSchemeTests : Play {
 	}
 
 	[Theory]
-	[InlineData("KickCS")]
-	[InlineData("StingCS")]
-	public void AttackButtonArmsTheTriggerUntilTheAttackIsOver(string script) {
+	[InlineData("KickCS", "attack_01")]
+	[InlineData("StingCS", "attack_02")]
+	public void AttackButtonArmsTheTriggerUntilTheAttackIsOver(string script, string clip) {
 		Engine.Frame();
 		Assert.False(AttackTrigger.enabled);
 		Press(script, "textGUIStyle");
 		Assert.True(AttackTrigger.enabled);
+		Assert.True(Hornet.GetComponent<Animation>().IsPlaying(clip));
 		Engine.Run(2.5f);
 		Assert.False(AttackTrigger.enabled);
+		Assert.True(Hornet.GetComponent<Animation>().IsPlaying("fly"));
 	}
 
 	[Fact]
@@ -44,6 +46,7 @@ public class TouchSchemeTests : Play {
 		Put(Hornet, new Vector3(0, 30, 10));
 		Assert.Equal(Hornet.transform, GameObject.Find("Bee_larvae").transform.parent);
 		Assert.True(On<Score>("Hornet").captured);
+		Assert.True(Hornet.GetComponent<Animation>().IsPlaying("attack_01"));
 	}
 
 	[Fact]
@@ -86,6 +89,11 @@ public class MouseSchemeTests : Play {
 		Engine.MouseButton(0);
 		Engine.Frame();
 		Assert.True(AttackTrigger.enabled);
+		Assert.True(Hornet.GetComponent<Animation>().IsPlaying("attack_01"));
+		Engine.Run(1);
+		Engine.MouseButton(1);
+		Engine.Run(0.1f);
+		Assert.True(Hornet.GetComponent<Animation>().IsPlaying("attack_02"));
 	}
 
 	[Fact]

@@ -26,16 +26,19 @@ namespace UnityEngine {
 		public string name;
 		public WrapMode wrapMode;
 		public int layer;
+		internal float length;
 	}
 
 	public sealed class Animation : Behaviour, IEnumerable {
 		readonly List<AnimationState> clips = new List<AnimationState>();
 		string playing;
+		float ends;
 		public WrapMode wrapMode;
 
-		// For the host, which gives the object its clips.
-		public void AddClip(string name) {
-			clips.Add(new AnimationState { name = name });
+		// For the host, which gives the object its clips: one with a length plays once, for that
+		// many seconds; one without loops.
+		public void AddClip(string name, float length = 0) {
+			clips.Add(new AnimationState { name = name, length = length });
 		}
 
 		// Null for a clip the object lacks.
@@ -48,7 +51,7 @@ namespace UnityEngine {
 		}
 
 		public bool IsPlaying(string name) {
-			return playing == name;
+			return playing == name && (this[name].length == 0 || Time.time < ends);
 		}
 
 		public void Stop() {
@@ -70,13 +73,14 @@ namespace UnityEngine {
 		void Play(string animation) {
 			if(this[animation] != null) {
 				playing = animation;
+				ends = Time.time + this[animation].length;
 			}
 		}
 
 		internal override void CopyFrom(Component original) {
 			base.CopyFrom(original);
 			foreach(AnimationState clip in ((Animation)original).clips) {
-				clips.Add(new AnimationState { name = clip.name, wrapMode = clip.wrapMode, layer = clip.layer });
+				clips.Add(new AnimationState { name = clip.name, wrapMode = clip.wrapMode, layer = clip.layer, length = clip.length });
 			}
 		}
 	}
