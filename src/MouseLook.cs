@@ -49,7 +49,7 @@ public class MouseLook : MonoBehaviour
 		if (rigidbody)
 			rigidbody.freezeRotation = true;
 
-		// Starts pitch from the current local yaw angle.
-		this.rotationY = transform.localEulerAngles.y;
+		// Starts pitch from the current local pitch, taken between -180 and 180.
+		this.rotationY = -Mathf.DeltaAngle(0, transform.localEulerAngles.x);
 	}
 }

@@ -98,10 +98,12 @@ public class MouseSchemeTests : Play {
 
 	[Fact]
 	public void MovingTheMouseTurnsTheHornet() {
+		Hornet.transform.eulerAngles = new Vector3(0, 90, 0);
 		Engine.Frame();
+		Assert.Equal(0, Hornet.transform.eulerAngles.x, 2);
 		Engine.Look(2, 0);
 		Engine.Frame();
-		Assert.Equal(30, Hornet.transform.eulerAngles.y, 2);
+		Assert.Equal(120, Hornet.transform.eulerAngles.y, 2);
 	}
 
 	[Fact]

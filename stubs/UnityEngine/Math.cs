@@ -336,14 +336,19 @@ namespace UnityEngine {
 		}
 
 		public static float LerpAngle(float a, float b, float t) {
-			float delta = (b - a) % 360;
+			return a + DeltaAngle(a, b) * Clamp(t, 0, 1);
+		}
+
+		// The shortest turn from current to target, from -180 to 180.
+		public static float DeltaAngle(float current, float target) {
+			float delta = (target - current) % 360;
 			if(delta < 0) {
 				delta += 360;
 			}
 			if(delta > 180) {
 				delta -= 360;
 			}
-			return a + delta * Clamp(t, 0, 1);
+			return delta;
 		}
 
 		public static float Abs(float f) {
