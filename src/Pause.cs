@@ -470,6 +470,8 @@ public class Pause : MonoBehaviour
         else if (!paused)
         {
             audio.clip = hornetClip;
+            // A pause without its own clip disabled the source.
+            audio.enabled = true;
         }
         else
     {

@@ -216,6 +216,7 @@ public class PauseTests : Play {
 		Assert.Equal(0, Time.timeScale);
 		Press("Pause", "textGUIStyleResume");
 		Assert.Equal(1, Time.timeScale);
+		Assert.True(Hornet.audio.enabled);
 		Engine.Key(KeyCode.P);
 		Engine.Frame();
 		Assert.Equal(0, Time.timeScale);
