@@ -379,7 +379,7 @@ public class Pause : MonoBehaviour
        // Application.Quit has no effect in the editor or web player, so the level is reloaded
        // instead. The reload runs LoadPrefs, which restores the save just written.
        if (Application.isWebPlayer
-              || Application.platform == RuntimePlatform.WindowsEditor)
+              || Application.isEditor)
        {
           Application.LoadLevel(Application.loadedLevel);
        }
