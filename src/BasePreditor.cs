@@ -219,15 +219,17 @@ public class BasePreditor : MonoBehaviour {
 	/// </summary>
 	private IEnumerator RestartAfterAttack() {
 		yield return new WaitForSeconds(SecondsToEatVictim);
-		string defaultAnimation = string.Empty;
-		foreach(AnimationState clip in animation) {
-			defaultAnimation = clip.name;
-			break;			
+		if(animation!=null) {
+			string defaultAnimation = string.Empty;
+			foreach(AnimationState clip in animation) {
+				defaultAnimation = clip.name;
+				break;			
+			}
+			if(Debug.isDebugBuild) {
+				Debug.Log("Restore walk animation for mantis: " + defaultAnimation);
+			}
+			animation.CrossFade(defaultAnimation);
 		}
-		if(Debug.isDebugBuild) {
-			Debug.Log("Restore walk animation for mantis: " + defaultAnimation);
-		}
-		animation.CrossFade(defaultAnimation);
 		captured = false;
 		if(capturedGO!=null)	{
 			if(capturedGO.tag.Contains(foodTag)

@@ -159,11 +159,13 @@ public class Preditor : MonoBehaviour {
 	/// </summary>
 	private IEnumerator RestartAfterAttack() {
 		yield return new WaitForSeconds(SecondsToEatVictim);
-		string animationName = "Robberfly_01_fly";
-		foreach(AnimationState anim in animation) {
-			animationName = anim.name;
+		if(animation!=null) {
+			string animationName = "Robberfly_01_fly";
+			foreach(AnimationState anim in animation) {
+				animationName = anim.name;
+			}
+			animation.CrossFadeQueued(animationName);
 		}
-		animation.CrossFadeQueued(animationName);
 		captured = false;
 		if(capturedGO!=null)	{
 			if(capturedGO.tag.Contains(foodTag)

@@ -72,6 +72,35 @@ public class HunterTests : Play {
 		Assert.NotNull(Shown("Health", "textGUIStyleGameOver"));
 	}
 
+	[Theory]
+	[InlineData(NpcType.Mantis)]
+	[InlineData(NpcType.Robberfly)]
+	public void AHunterWithoutAnimationEatsItsPreyAndIdles(NpcType type) {
+		var hunter = new GameObject(type + " without animation");
+		hunter.tag = "enemy";
+		hunter.transform.position = new Vector3(1500, 0.5f, 1500);
+		hunter.AddComponent<ObjectProperties>().Type = type;
+		hunter.AddComponent<CharacterController>();
+		if(type == NpcType.Mantis) {
+			hunter.AddComponent<Walk>().HasAttackingBehavior = true;
+		} else {
+			hunter.AddComponent<Preditor>();
+		}
+		var attack = new GameObject("Attack");
+		attack.AddComponent<Collider>().isTrigger = true;
+		attack.transform.parent = hunter.transform;
+		attack.transform.position = new Vector3(1500, 0.5f, 1501.5f);
+		attack.AddComponent<AttackCS>();
+		Engine.Frame();
+		GameObject wasp = Free("Blackwasp");
+		wasp.transform.rotation = Quaternion.identity;
+		Put(wasp, new Vector3(1500, 0.5f, 1501.5f));
+		Assert.Equal(hunter.transform, wasp.transform.parent);
+		Engine.Run(5.1f);
+		Assert.True(wasp == null);
+		Assert.True(Logged("Preditor " + hunter.name + " entered idle mode"));
+	}
+
 	[Fact]
 	public void MantisCarriesPreyAboveAndAheadAndHangsLowerAsPrey() {
 		Engine.Frame();
