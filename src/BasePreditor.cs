@@ -99,15 +99,16 @@ public class BasePreditor : MonoBehaviour {
         return speed;
 	}
 	/// <summary>
-	/// Restarts itself forever; ResetIdleState starts another chain, so each idle cycle can add one
-	/// more.
+	/// Restarts itself until idle; ResetIdleState starts it again, so one chain runs at a time.
 	/// </summary>
 	private IEnumerator FindVictims() {
 		yield return new WaitForSeconds(SecondsBetweenSearching);
 		if(!captured) {
 			FindTarget();
 		}
-		StartCoroutine(FindVictims());
+		if(!isIdle) {
+			StartCoroutine(FindVictims());
+		}
 	}
 	private void RotateToTarget() {
 		if (target!=null) {	

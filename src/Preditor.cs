@@ -90,7 +90,10 @@ public class Preditor : MonoBehaviour {
 		if(!captured) {
 			FindTarget();
 		}
-		StartCoroutine(FindVictims());
+		// Idle ends this chain; ResetIdleState starts the next.
+		if(!isIdle) {
+			StartCoroutine(FindVictims());
+		}
 	}
 	/// <summary>
 	/// Turns around on any hit unless carrying or dead.
